@@ -1,0 +1,43 @@
+using Game;
+using UnityEngine;
+
+public class MyGameManager : UnitySingleton<MyGameManager>
+{
+    public bool IsBlind { get; set; }
+    public int PlayerID = -1;
+    public int matchId;
+    public string who;
+    public bool isSucc;
+    
+    public void Start()
+    {
+        // The manager and its match state survive scene loads.
+        DontDestroyOnLoad(this.gameObject);
+    }
+
+    public GameObject CreatorActor()
+    {
+        GameObject gameObject;
+        // IsBlind must be set before this call. It picks the Resources prefab "Blind" or "Deaf".
+        if (IsBlind)
+        {
+            gameObject = Instantiate(Resources.Load<GameObject>("Blind")) ;
+        } 
+        else
+            gameObject = Instantiate(Resources.Load<GameObject>("Deaf")) ;
+        
+        return gameObject;
+    }
+
+    public void MessageBox(string title, string content)
+    {
+        Debug.Log(title + "  " + content);
+    }
+
+    public void GameOver()
+    {
+        // GameObject.Find only finds an active "End". transform.Find also finds the inactive
+        // "Ending" child.
+        GameObject.Find("End").transform.Find("Ending").gameObject.SetActive(true);
+    }
+}
