@@ -9,6 +9,10 @@ public class CanvasUI : MonoBehaviour
     {
         // Looked up once at Start; a missing child leaves this null.
         _panelMessageBox = transform.Find("PanelMessageBox");
-        EventCenter.AddListener<string>(EGameEvent.ShowMessage, (s) => { _panelMessageBox.gameObject.GetComponent<PanelMessageBox>(); });
+        EventCenter.AddListener<string>(EGameEvent.ShowMessage, (s) => {
+            PanelMessageBox box = _panelMessageBox.gameObject.GetComponent<PanelMessageBox>();
+            box.Init(box.title.text, s);
+            box.gameObject.SetActive(true);
+        });
     }
 }

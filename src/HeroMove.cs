@@ -276,8 +276,10 @@ public class HeroMove : MonoBehaviour
                 }
             }
 
-            // Death sends the hero back to the spawn without a tween; the sprite is made half
-            // transparent and the death count rises.
+            // Death sends the hero back to the spawn without a tween (the step's tween is killed so
+            // it does not carry the hero back); the sprite is made half transparent and the death
+            // count rises.
+            transform.DOKill();
             _pos = PlayerManager.Instance.BornPos();
             transform.position = MapManager.ToWorldPos(_pos);
             _deadTimes++;
@@ -540,7 +542,7 @@ public class HeroMove : MonoBehaviour
 
     private IEnumerator HeartBeat(bool move = false, string fixHole = "",string fixBear = "",bool succ = false)
     {
-        string url = "http://203.0.113.10:10015/heartbeat?";
+        string url = MyGameManager.Instance.ServerUrl + "/heartbeat?";
         url += $"matchId={MyGameManager.Instance.matchId}";
         url += $"&who={MyGameManager.Instance.who}";
         if (move)

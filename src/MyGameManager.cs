@@ -8,6 +8,12 @@ public class MyGameManager : UnitySingleton<MyGameManager>
     public int matchId;
     public string who;
     public bool isSucc;
+
+    // 游戏服务器地址: GAME_SERVER_URL, else this machine's server stand-in.
+    public string ServerUrl
+    {
+        get { return System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:10015"; }
+    }
     
     public void Start()
     {
@@ -32,6 +38,7 @@ public class MyGameManager : UnitySingleton<MyGameManager>
     public void MessageBox(string title, string content)
     {
         Debug.Log(title + "  " + content);
+        EventCenter.Broadcast<string>(EGameEvent.ShowMessage, content);
     }
 
     public void GameOver()

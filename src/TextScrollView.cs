@@ -41,6 +41,7 @@ public class TextScrollView : MonoBehaviour
 
 
             DestroyObject(tmp, 3.6f);
+            StartCoroutine(FixScroll());
         });
     }
 
