@@ -34,9 +34,9 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using var response = await client.GetAsync(url);
+                using var response = await client.GetAsync(url).ConfigureAwait(false);
                 responseCode = (long)response.StatusCode;
-                downloadHandler.text = await response.Content.ReadAsStringAsync();
+                downloadHandler.text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
             }
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
