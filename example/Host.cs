@@ -15,6 +15,9 @@ public class Host
     public const float FrameTime = 1 / 60f;
     readonly TextWriter output;
     readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
+    readonly Dictionary<AudioSource, AudioClip> playing = new Dictionary<AudioSource, AudioClip>();
+    readonly HashSet<FootPrint> footprints = new HashSet<FootPrint>();
+    readonly List<string> news = new List<string>();
     bool endingShown;
 
     public Host(TextWriter output)
@@ -114,19 +117,40 @@ public class Host
         for (int i = 0; i < Mathf.RoundToInt(seconds / FrameTime); i++)
         {
             Engine.Frame(FrameTime);
+            Watch();
             Thread.Sleep(TimeSpan.FromSeconds(FrameTime));
         }
     }
 
-    // What is new on screen: the hero's cell, texts with new words, the ending.
+    // Sounds that start and footprints that appear come and go between reports, so they are noted each frame.
+    void Watch()
+    {
+        foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+        {
+            if (!source.isPlaying) { playing.Remove(source); continue; }
+            if (playing.TryGetValue(source, out var clip) && clip == source.clip) continue;
+            playing[source] = source.clip;
+            news.Add("sound: " + source.clip.name + (source.GetComponent<ClickAudio>() ? " at " + Cell(source.transform) : ""));
+        }
+        foreach (var print in UnityEngine.Object.FindObjectsOfType<FootPrint>().Where(footprints.Add))
+        {
+            news.Add("footprint at " + Cell(print.transform) + " turned " + Mathf.RoundToInt(print.transform.eulerAngles.z));
+        }
+    }
+
+    static string Cell(Transform t)
+    {
+        Vector2 cell = MapManager.ToMapPos(t.position);
+        return cell.x + "," + cell.y;
+    }
+
+    // What is new on screen: the hero's cell, sounds and footprints, texts with new words, the ending.
     void Report()
     {
         var hero = PlayerManager.Instance.Hero;
-        if (hero)
-        {
-            Vector2 cell = MapManager.ToMapPos(hero.position);
-            output.WriteLine("hero at " + cell.x + "," + cell.y);
-        }
+        if (hero) output.WriteLine("hero at " + Cell(hero));
+        news.ForEach(output.WriteLine);
+        news.Clear();
         foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text != ""))
         {
             if (shown.TryGetValue(text, out string words) && words == text.text) continue;
