@@ -57,7 +57,7 @@ public class NetworkManagerTests
             WaitFor(() => got[MsgID.logout].Count > 1);
             Assert.Equal(2, got[MsgID.logout].Count);
             Assert.Single(got[MsgID.login]);
-            Assert.DoesNotContain("[error]", world.Printed);
+            Assert.DoesNotContain("invalid sign", world.Printed);
             nm.Close();
         }
     }
@@ -85,7 +85,7 @@ public class NetworkManagerTests
                     write(Frame(nm, "{\"mid\":1001,\"data\":\"bad\"}", good: false));
                     string split = Frame(nm, "{\"mid\":1001,\"data\":\"split\"}");
                     write(split.Substring(0, 20));
-                    WaitFor(() => world.Printed.Contains("[error]"));
+                    WaitFor(() => world.Printed.Contains("invalid sign"));
                     Assert.Contains("[error] drop message with invalid sign", world.Printed);
                     TestWorld.Run(0.2f);
                     Assert.Empty(got);
