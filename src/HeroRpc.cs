@@ -19,7 +19,7 @@ public class HeroRpc : Photon.PunBehaviour
         GameObject audioItem = Instantiate(objAudio);
 
         audioItem.GetComponent<ClickAudio>().Init(MapType.FixedHole);
-        audioItem.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<Sprite>("chutu/icon_know");
+        audioItem.GetComponentInChildren<SpriteRenderer>(true).sprite = Resources.Load<Sprite>("chutu/icon_know");
         audioItem.transform.position = MapManager.ToWorldPos(new Vector2(pos.x, pos.y));
     }
 

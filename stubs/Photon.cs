@@ -40,7 +40,8 @@ public class PhotonView : UnityEngine.MonoBehaviour
                 try { m.Invoke(c, args); }
                 catch (TargetInvocationException e) when (e.InnerException != null)
                 {
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                    // As an exception in a received RPC is, on each client: logged.
+                    Debug.LogException(e.InnerException);
                 }
             }
             if (!found)
