@@ -155,7 +155,7 @@ public class HeroAttr : MonoBehaviour
         _roar += 1;
         if (_roar == 1)
         {
-            if (!MyGameManager.Instance.IsBlind)
+            if (MyGameManager.Instance.IsBlind)
             {
                 _stepBlank = 0;
                 EventCenter.Broadcast<string>(EGameEvent.ShowMonologue, "这是<i>Cerberus</i>的声音？我得"
