@@ -46,12 +46,13 @@ public class Host
         {
             case "quit": return false;
             case "day": case "night": case "create":
-                if (Click(lobby?.BtnShowCreate, lobby.ClickShowCreate) && words[0] != "create") Click(lobby.PnlCreate, words[0] == "day" ? lobby.ClickDay : lobby.ClickNight);
+                if (!Click(lobby?.BtnShowCreate, () => lobby.ClickShowCreate())) break;
                 if (words[0] == "create") Click(lobby.BtnCreateRoom, lobby.ClickCreateRoom);
+                else Click(lobby.PnlCreate, words[0] == "day" ? lobby.ClickDay : lobby.ClickNight);
                 break;
-            case "start": Click(lobby?.BtnStartGame, lobby.ClickStartGame); break;
+            case "start": Click(lobby?.BtnStartGame, () => lobby.ClickStartGame()); break;
             case "join" when words.Length == 2:
-                if (Click(lobby?.BtnShowJoin, lobby.ClickShowJoin))
+                if (Click(lobby?.BtnShowJoin, () => lobby.ClickShowJoin()))
                 {
                     lobby.inputRoomId.text = words[1];
                     lobby.ClickJoinGame();
