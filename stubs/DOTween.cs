@@ -21,10 +21,6 @@ namespace DG.Tweening
             Add(new Tweener<Vector3>(null, duration, () => getter(), (s, rel) => rel ? s + endValue : endValue,
                 (s, e, k) => setter(s + (e - s) * k)));
 
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            Add(new Tweener<float>(null, duration, () => getter(), (s, rel) => rel ? s + endValue : endValue,
-                (s, e, k) => setter(s + (e - s) * k)));
-
         public static Sequence Sequence() => Add(new Sequence());
 
         public static int KillAll()
@@ -88,8 +84,6 @@ namespace DG.Tweening
             DOTween.Remove(this);
             OnKill();
         }
-
-        public bool IsActive() => active;
 
         internal bool TargetDead => target is UnityEngine.Object o && !o;
         internal virtual void OnKill() { }

@@ -3,10 +3,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-    }
+    public class Renderer : Component { }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
@@ -29,7 +26,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool isPlaying => clip != null && !float.IsNaN(playedAt) && (loop || Time.time - playedAt < clip.length);
         public void Play() => playedAt = Time.time;
-        public void Stop() => playedAt = float.NaN;
     }
 
     public static class Screen
@@ -42,7 +38,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public bool orthographic { get; set; } = true;
-        public float orthographicSize { get; set; } = 5f;
+        public float orthographicSize { get; } = 5f;
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
 
         float UnitsPerPixel => orthographicSize * 2 / Screen.height;
@@ -62,7 +58,6 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -95,17 +90,16 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
+        public bool enabled { get; } = true;
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        public Vector3 center { get; }
+        public Vector3 size { get; } = Vector3.one;
     }
 
     public static class Physics

@@ -88,7 +88,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; }
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -154,8 +153,6 @@ namespace UnityEngine
         internal bool awoken, started;
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
@@ -229,8 +226,7 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
-        public int childCount => children.Count;
+        public Transform parent { get => _parent; }
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
@@ -245,10 +241,8 @@ namespace UnityEngine
             get => _parent == null ? localRotation : _parent.rotation * localRotation;
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; }
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)

@@ -10,19 +10,14 @@ namespace UnityEngine
         readonly string id;
         public PropertyName(string name) { id = name ?? ""; }
         public static implicit operator PropertyName(string name) => new PropertyName(name);
-        public static bool operator ==(PropertyName a, PropertyName b) => a.Equals(b);
-        public static bool operator !=(PropertyName a, PropertyName b) => !a.Equals(b);
         public bool Equals(PropertyName other) => (id ?? "") == (other.id ?? "");
         public override bool Equals(object other) => other is PropertyName p && Equals(p);
         public override int GetHashCode() => (id ?? "").GetHashCode();
-        public override string ToString() => id ?? "";
     }
 
     public interface IExposedPropertyTable
     {
-        void SetReferenceValue(PropertyName id, Object value);
         Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
     }
 
     public struct ExposedReference<T> where T : Object
@@ -99,7 +94,6 @@ namespace UnityEngine.Playables
             Node().inputCount = value;
         }
         public int GetInputCount() => node == null ? 0 : node.inputCount;
-        public T GetBehaviour() => (T)node?.behaviour;
         public static implicit operator Playable(ScriptPlayable<T> playable) => new Playable(playable.node);
         PlayableNode Node() => node ?? throw new InvalidOperationException("The ScriptPlayable is invalid; make it with ScriptPlayable<T>.Create().");
     }
