@@ -59,7 +59,7 @@ namespace UnityEngine
             DG.Tweening.DOTween.KillAll();
         }
 
-        static IEnumerable<MonoBehaviour> Live() => objects.ToList().SelectMany(g => g.components.OfType<MonoBehaviour>());
+        static IEnumerable<MonoBehaviour> Live() => objects.SelectMany(g => g.components.OfType<MonoBehaviour>());
         static bool Runs(Behaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
         internal static void Awake(Component c)

@@ -68,6 +68,7 @@ namespace UnityEngine
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
                 foreach (var c in go.components) c.destroyed = true;
                 go.destroyed = true;
+                go.inScene = false;
                 Engine.objects.Remove(go);
                 go.transform.parent?.children.Remove(go.transform);
             }
@@ -84,7 +85,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal JsonElement prefab;
-        internal bool keep, active = true;
+        internal bool keep, inScene, active = true;
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; }
@@ -100,6 +101,7 @@ namespace UnityEngine
         {
             this.name = name;
             transform = (Transform)AddComponent(rect ? typeof(RectTransform) : typeof(Transform));
+            this.inScene = inScene;
             if (inScene) Engine.objects.Add(this);
         }
 
@@ -108,7 +110,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
-            if (Engine.objects.Contains(this) && activeInHierarchy) Engine.Awake(c);
+            if (inScene && activeInHierarchy) Engine.Awake(c);
             return c;
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -133,7 +135,7 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             active = value;
-            if (value && activeInHierarchy && Engine.objects.Contains(this)) Engine.AwakeTree(this);
+            if (value && activeInHierarchy && inScene) Engine.AwakeTree(this);
         }
 
         public static GameObject Find(string name)
@@ -259,7 +261,7 @@ namespace UnityEngine
             _parent = p;
             p?.children.Add(this);
             if (worldPositionStays) { position = pos; rotation = rot; }
-            if (gameObject.activeInHierarchy && Engine.objects.Contains(gameObject)) Engine.AwakeTree(gameObject);
+            if (gameObject.activeInHierarchy && gameObject.inScene) Engine.AwakeTree(gameObject);
         }
 
         // Path of child names, inactive children included.
