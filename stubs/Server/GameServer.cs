@@ -17,7 +17,6 @@ namespace Server
         private class Side
         {
             public readonly Dictionary<string, List<string>> Inbox = new Dictionary<string, List<string>>();
-            public bool Succ;
         }
 
         private class Room
@@ -144,14 +143,10 @@ namespace Server
                             partner.Inbox[key] = queue = new List<string>();
                         }
                         queue.Add(value);
-                        if (key == "succ" && value == "1")
-                        {
-                            partner.Succ = true;
-                        }
                     }
                     self.Inbox.TryGetValue(key, out List<string> mine);
                     string joined = mine == null || mine.Count == 0 ? null : string.Join("_", mine);
-                    data[key] = key == "succ" && self.Succ ? "1" : joined;
+                    data[key] = joined;
                 }
                 self.Inbox.Clear();
                 return new JsonObject { ["code"] = "0", ["data"] = data };
