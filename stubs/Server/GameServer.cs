@@ -14,16 +14,11 @@ namespace Server
     {
         private static readonly string[] Keys = { "pos", "fixhole", "fixbear", "succ" };
 
-        private class Side
-        {
-            public readonly Dictionary<string, List<string>> Inbox = new Dictionary<string, List<string>>();
-        }
-
         private class Room
         {
             public string CreatorRole;
-            public readonly Side Create = new Side();
-            public readonly Side Follow = new Side();
+            public readonly Dictionary<string, List<string>> CreateInbox = new Dictionary<string, List<string>>();
+            public readonly Dictionary<string, List<string>> FollowInbox = new Dictionary<string, List<string>>();
         }
 
         private readonly int httpPort;
@@ -130,25 +125,24 @@ namespace Server
                 {
                     return new JsonObject { ["code"] = "1", ["msg"] = "no such room" };
                 }
-                Side self = who == "create" ? room.Create : room.Follow;
-                Side partner = who == "create" ? room.Follow : room.Create;
+                Dictionary<string, List<string>> self = who == "create" ? room.CreateInbox : room.FollowInbox;
+                Dictionary<string, List<string>> partner = who == "create" ? room.FollowInbox : room.CreateInbox;
                 var data = new JsonObject();
                 foreach (string key in Keys)
                 {
                     string value = query[key];
                     if (value != null)
                     {
-                        if (!partner.Inbox.TryGetValue(key, out List<string> queue))
+                        if (!partner.TryGetValue(key, out List<string> queue))
                         {
-                            partner.Inbox[key] = queue = new List<string>();
+                            partner[key] = queue = new List<string>();
                         }
                         queue.Add(value);
                     }
-                    self.Inbox.TryGetValue(key, out List<string> mine);
-                    string joined = mine == null || mine.Count == 0 ? null : string.Join("_", mine);
-                    data[key] = joined;
+                    self.TryGetValue(key, out List<string> mine);
+                    data[key] = mine == null || mine.Count == 0 ? null : string.Join("_", mine);
                 }
-                self.Inbox.Clear();
+                self.Clear();
                 return new JsonObject { ["code"] = "0", ["data"] = data };
             }
         }
