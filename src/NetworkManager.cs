@@ -53,9 +53,9 @@ public class NetworkManager : MonoBehaviour
         string recvData = null;
         lock (_recvDataLock)
         {
-            if (_recvData.Count > 0)
+            while (_recvData.Count > 0)
             {
-                recvData = _recvData.Dequeue();
+                recvData += _recvData.Dequeue();
             }
         }
 
@@ -161,6 +161,7 @@ public class NetworkManager : MonoBehaviour
 
     public void Close()
     {
+        _connected = false;
         _socket.Close();
     }
 
@@ -248,6 +249,11 @@ public class NetworkManager : MonoBehaviour
     void processConnect(SocketAsyncEventArgs e)
     {
         _connected = e.SocketError == SocketError.Success;
+        if (!_connected)
+        {
+            Debug.LogError("connect failed: " + e.SocketError);
+            return;
+        }
         SocketAsyncEventArgs recvEventArgs = new SocketAsyncEventArgs();
         recvEventArgs.UserToken = _socket;
         StartRecive(recvEventArgs);
@@ -299,11 +305,13 @@ public class NetworkManager : MonoBehaviour
             else
             {
                 Debug.LogError("processReceive error: " + ev.SocketError);
+                Close();
             }
         }
         catch (Exception e)
         {
             Debug.LogError(string.Format("processReceive failed: {0}", e.ToString()));
+            Close();
         }
     }
 

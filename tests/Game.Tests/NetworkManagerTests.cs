@@ -17,9 +17,11 @@ public class NetworkManagerTests
         for (int i = 0; i < 60 && !done(); i++) TestWorld.Run(0.05f);
     }
 
+    static object Field(NetworkManager nm, string name) => typeof(NetworkManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(nm);
+
     static string Frame(NetworkManager nm, string json, bool good = true)
     {
-        string key = (string)typeof(NetworkManager).GetField("_secretKey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(nm);
+        string key = (string)Field(nm, "_secretKey");
         string b64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(json));
         using (var md5 = MD5.Create())
         {
@@ -103,6 +105,48 @@ public class NetworkManagerTests
                     try { Assert.Equal(0, stream.Read(new byte[16], 0, 16)); }
                     catch (IOException e) when ((e.InnerException as SocketException)?.SocketErrorCode == SocketError.ConnectionReset) { }
                 }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+    }
+
+    [Fact]
+    public void AFailedConnectIsLoggedAndStartsNoReceive()
+    {
+        using (var world = new TestWorld())
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            NetworkManager.Instance.Init(IPAddress.Loopback, 0, IPAddress.Loopback, closedPort);
+            WaitFor(() => world.Printed.Contains("connect failed"));
+            Assert.Contains("[error] connect failed: ConnectionRefused", world.Printed);
+            Assert.DoesNotContain("processReceive", world.Printed);
+        }
+    }
+
+    [Fact]
+    public void WhenTheServerDropsTheConnectionItIsClosedAndLaterMessagesWait()
+    {
+        using (var world = new TestWorld())
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var nm = NetworkManager.Instance;
+                nm.Init(IPAddress.Loopback, 0, IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                Assert.True(listener.Server.Poll(3000000, SelectMode.SelectRead));
+                listener.AcceptTcpClient().Close();
+                WaitFor(() => world.Printed.Contains("processReceive error") && !(bool)Field(nm, "_connected"));
+                nm.SendMsg(MsgID.login, "later");
+                TestWorld.Run(0.2f);
+                Assert.False((bool)Field(nm, "_connected"));
+                Assert.Single((Queue<byte[]>)Field(nm, "_sendData"));
             }
             finally
             {
