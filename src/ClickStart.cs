@@ -29,7 +29,7 @@ public class ClickStart : MonoBehaviour {
     /// <param name="role">角色day night</param>
     /// <returns></returns>
     IEnumerator FetchRoomIdAndLogin(string role) {
-        UnityWebRequest request = UnityWebRequest.Get(Game.UnitySingleton<MyGameManager>.Instance.ServerUrl + "/ready?role=" + role);
+        using UnityWebRequest request = UnityWebRequest.Get(Game.UnitySingleton<MyGameManager>.Instance.ServerUrl + "/ready?role=" + role);
         yield return request.SendWebRequest();
         // Re-enabled as soon as the request ends, whatever the outcome. ClickCreateRoom disables
         // it so only one create request runs at a time.
@@ -65,7 +65,7 @@ public class ClickStart : MonoBehaviour {
     IEnumerator FollowJoinRoom() {   
         // The trimmed room text goes into the query as typed; after a successful reply it is
         // parsed again as the matchId.
-        UnityWebRequest request = UnityWebRequest.Get(Game.UnitySingleton<MyGameManager>.Instance.ServerUrl + "/follow?matchId=" + inputRoomId.text.Trim());
+        using UnityWebRequest request = UnityWebRequest.Get(Game.UnitySingleton<MyGameManager>.Instance.ServerUrl + "/follow?matchId=" + inputRoomId.text.Trim());
         yield return request.SendWebRequest();
         if (request.isNetworkError) {
             Debug.Log(request.error);

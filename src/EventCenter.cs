@@ -19,6 +19,16 @@ public static class EventCenter
         Add(gameEvent, callback);
     }
 
+    public static void RemoveListener(EGameEvent gameEvent, Action callback)
+    {
+        Remove(gameEvent, callback);
+    }
+
+    public static void RemoveListener<T>(EGameEvent gameEvent, Action<T> callback)
+    {
+        Remove(gameEvent, callback);
+    }
+
     public static void Broadcast(EGameEvent gameEvent)
     {
         (Get(gameEvent) as Action)?.Invoke();
@@ -37,6 +47,11 @@ public static class EventCenter
     private static void Add(EGameEvent gameEvent, Delegate callback)
     {
         _listeners[gameEvent] = Delegate.Combine(Get(gameEvent), callback);
+    }
+
+    private static void Remove(EGameEvent gameEvent, Delegate callback)
+    {
+        _listeners[gameEvent] = Delegate.Remove(Get(gameEvent), callback);
     }
 
     private static Delegate Get(EGameEvent gameEvent)

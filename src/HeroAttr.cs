@@ -101,7 +101,7 @@ public class HeroAttr : MonoBehaviour
         }
         _stepBlank = 0;
 
-        int i = Random.Range(0, 4) * 2;
+        int i = Random.Range(0, 5) * 2;
         if (!MyGameManager.Instance.IsBlind)
         {
             EventCenter.Broadcast<string>(EGameEvent.ShowMonologue, this._monologLine[i]);

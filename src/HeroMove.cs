@@ -61,6 +61,13 @@ public class HeroMove : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        EventCenter.RemoveListener(EGameEvent.PlayerInput, OnPlayerInput);
+        EventCenter.RemoveListener<Vector2>(EGameEvent.ShowFootPrint, OnFootPrint);
+        EventCenter.RemoveListener<Vector2>(EGameEvent.ShowFootSound, OnFootSound);
+    }
+
     private void OnFootPrint(Vector2 pos)
     {
         int direct = MapManager.FootDirect(_footPos, pos);
@@ -564,7 +571,7 @@ public class HeroMove : MonoBehaviour
         }
 
 
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
         if (request.isNetworkError)
         {
@@ -596,9 +603,9 @@ public class HeroMove : MonoBehaviour
                     AudioManager.Instance.PlayEndMusic();
                     MyGameManager.Instance.GameOver();
                 }
-                // Only this Transform component is passed to Destroy, not the hero GameObject; the
-                // yield break then stops any further handling of this reply.
-                Destroy(this.transform);
+                // Only this HeroMove is destroyed, not the hero GameObject, so the hero stops moving
+                // and polling; the yield break then stops any further handling of this reply.
+                Destroy(this);
                 yield break;
             }
 

@@ -68,6 +68,13 @@ public class HeroMoveBak : Photon.PunBehaviour
             AudioManager.Instance.AddAudioClip();// 获得耳聋背景音乐
         }
     }
+
+    private void OnDestroy()
+    {
+        EventCenter.RemoveListener(EGameEvent.PlayerInput, OnPlayerInput);
+        EventCenter.RemoveListener<Vector2>(EGameEvent.ShowFootPrint, OnFootPrint);
+        EventCenter.RemoveListener<Vector2>(EGameEvent.ShowFootSound, OnFootSound);
+    }
 	
 	// Update is called once per frame
 	void Update () {

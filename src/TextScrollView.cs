@@ -16,13 +16,15 @@ public class TextScrollView : MonoBehaviour
     // 滚动组件
     private ScrollRect _scrollRect;
 
+    private System.Action<string> _onMonologue;
+
     private void Start()
     {
         _content = transform.Find("Viewport/Content");
         _scrollRect = gameObject.GetComponentInChildren<ScrollRect>();
 
         // 添加文本
-        EventCenter.AddListener<string>(EGameEvent.ShowMonologue, delegate(string s)
+        _onMonologue = delegate(string s)
         {
             // 将加载的本体赋值给GameObject
             GameObject tmp = Instantiate(Resources.Load<GameObject>("MsgText"));
@@ -42,7 +44,13 @@ public class TextScrollView : MonoBehaviour
 
             DestroyObject(tmp, 3.6f);
             StartCoroutine(FixScroll());
-        });
+        };
+        EventCenter.AddListener(EGameEvent.ShowMonologue, _onMonologue);
+    }
+
+    private void OnDestroy()
+    {
+        EventCenter.RemoveListener(EGameEvent.ShowMonologue, _onMonologue);
     }
 
     /// <summary>

@@ -49,7 +49,7 @@ namespace Game {
             // 如果场上有多个的话，删除掉
             if (_instance == null) {
                 _instance = (object)this as T;
-            } else {
+            } else if (_instance != this) {
                 Destroy(gameObject);
             }
         }

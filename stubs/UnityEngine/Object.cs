@@ -66,7 +66,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-                foreach (var c in go.components) c.destroyed = true;
+                foreach (var c in go.components.ToList()) Gone(c);
                 go.destroyed = true;
                 go.inScene = false;
                 Engine.objects.Remove(go);
@@ -74,10 +74,17 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                c.destroyed = true;
+                Gone(c);
                 c.gameObject.components.Remove(c);
             }
             else obj.destroyed = true;
+        }
+
+        // OnDestroy reaches a component that had its Awake; then it is gone.
+        static void Gone(Component c)
+        {
+            if (c.awoken) Engine.Send(c, "OnDestroy");
+            c.destroyed = true;
         }
     }
 

@@ -109,4 +109,28 @@ public class LobbyTests
             Assert.Equal(133, Object.FindObjectsOfType<ClickAudio>().Length);
         }
     }
+
+    // A scene object whose Awake asks for the audio manager before the manager's own Awake has run.
+    class AsksForTheAudioManager : MonoBehaviour
+    {
+        void Awake() => _ = AudioManager.Instance;
+    }
+
+    [Fact]
+    public void AManagerFoundBeforeItsAwakeKeepsItsObject()
+    {
+        using (var world = new TestWorld())
+        {
+            var scene = new GameObject("Scene");
+            scene.SetActive(false);
+            scene.AddComponent<AsksForTheAudioManager>();
+            var audio = new GameObject("AudioManager");
+            audio.transform.SetParent(scene.transform);
+            var manager = audio.AddComponent<AudioManager>();
+            scene.SetActive(true);
+            TestWorld.Run(0.05f);
+            Assert.True(audio);
+            Assert.Same(manager, AudioManager.Instance);
+        }
+    }
 }

@@ -214,4 +214,20 @@ public class PlayTests
             Assert.Contains(Lines, l => l.Contains(said));
         }
     }
+
+    [Fact]
+    public void AfterTheSceneLoadsAgainTheHeroMovesAndTalksInTheNewViewOnly()
+    {
+        using var world = new TestWorld();
+        var host = Play(world, false);
+        SceneManager.LoadScene("game");
+        TestWorld.Run(0.25f);
+        Walk(host, "d");
+        Assert.Equal(new Vector2(15, 16), Cell);
+        Assert.Single(Lines, l => l.Contains("你在哪里"));
+        Assert.All(UnityEngine.Object.FindObjectsOfType<Text>(), t => Assert.Same(Content, t.transform.parent));
+        host.Tap(15, 14);
+        TestWorld.Run(0.25f);
+        Assert.Equal("距离太远", GameObject.Find("Canvas/PanelMessageBox").GetComponent<PanelMessageBox>().content.text);
+    }
 }
