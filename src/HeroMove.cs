@@ -174,7 +174,7 @@ public class HeroMove : MonoBehaviour
         if( InputWrapper.Fire1 )
         {
             _moveDur = 0;
-            OnOpration();
+            OnOperation();
         }
     }
 
@@ -297,7 +297,7 @@ public class HeroMove : MonoBehaviour
     }
 
     //检查特殊地块
-    private void OnOpration()
+    private void OnOperation()
     {
         Vector3 mPos = MapManager.ToMapPos(InputWrapper.MouseToWorld());
         int grid = DataMapConfig.Instance.GetGrid(mPos.x,mPos.y);

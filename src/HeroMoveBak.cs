@@ -237,7 +237,7 @@ public class HeroMoveBak : Photon.PunBehaviour
         if (InputWrapper.Fire1)
         {
             _moveDur = 0f;
-            OnOpration();
+            OnOperation();
         }
     }
 
@@ -327,7 +327,7 @@ public class HeroMoveBak : Photon.PunBehaviour
     }
 
     // 玩家操作
-    private void OnOpration()
+    private void OnOperation()
     {
         Vector3 mousePos = MapManager.ToMapPos(InputWrapper.MouseToWorld());
         // ToMapPos yields a map cell from the mouse point; distance 1.1 admits only the four
@@ -360,8 +360,8 @@ public class HeroMoveBak : Photon.PunBehaviour
         }
         if (grid == MapType.Hole)
         {
-            bool isDiged = transform.GetComponent<HeroAttr>().TryUseWood();
-            if (!isDiged)
+            bool isFilled = transform.GetComponent<HeroAttr>().TryUseWood();
+            if (!isFilled)
             {
                 MyGameManager.Instance.MessageBox("提示", "木材不够");
             }

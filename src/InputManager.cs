@@ -7,7 +7,7 @@ public class InputManager : MonoBehaviour
 {
     Vector2 nowFingerPos;
     Vector2 startFingerPos;
-    float touchStartdurtion = 0;
+    float touchStartTime = 0;
     float xMoveDistance = 0;
     float yMoveDistance = 0;
     bool startPosFlag = true;
@@ -19,7 +19,7 @@ public class InputManager : MonoBehaviour
         InputWrapper.Fire1 = false;
         if (Input.touchCount > 0)
         {
-            judueFinger();
+            judgeFinger();
         }
         InputWrapper.Position = Input.mousePosition;
         EventCenter.Broadcast(EGameEvent.PlayerInput);
@@ -42,13 +42,13 @@ public class InputManager : MonoBehaviour
         return hitPoint;
     }
 
-    private void judueFinger()
+    private void judgeFinger()
     {
         if (Input.GetTouch(0).phase == TouchPhase.Began && startPosFlag)
         {
             Debug.Log("======开始触摸=====");
             startFingerPos = Input.GetTouch(0).position;
-            touchStartdurtion = Time.time;
+            touchStartTime = Time.time;
             startPosFlag = false;
         }
 
@@ -56,7 +56,7 @@ public class InputManager : MonoBehaviour
         {
             Debug.Log("======释放触摸=====");
             startPosFlag = true;
-            if (Time.time - touchStartdurtion < 0.15f)//认为在0.15秒内释放就是 点击操作
+            if (Time.time - touchStartTime < 0.15f)//认为在0.15秒内释放就是 点击操作
             {
                 InputWrapper.Fire1 = true;
                 InputWrapper.Horizontal = 0;

@@ -28,7 +28,7 @@ public class NetworkManager : MonoBehaviour
     SocketAsyncEventArgs _sendSaea;
     byte[] _sendBuffer;
     Socket _socket;
-    List<char> _cInfo = new List<char>();
+    List<char> _msgChars = new List<char>();
     Queue<string> _recvData = new Queue<string>();
     Queue<string> _recvMsg = new Queue<string>();
     Queue<byte[]> _sendData = new Queue<byte[]>();
@@ -75,7 +75,7 @@ public class NetworkManager : MonoBehaviour
                     if (recvData[i] == '}')
                     {
                         _parsingState = MsgParsingState.ParseEnd;
-                        var recvChar = _cInfo.ToArray();
+                        var recvChar = _msgChars.ToArray();
                         string msg = new string(recvChar);
                         if (msg.Length >= 32)
                         {
@@ -90,12 +90,12 @@ public class NetworkManager : MonoBehaviour
                                 Debug.LogError("drop message with invalid sign");
                             }
                         }
-                        _cInfo.Clear();
+                        _msgChars.Clear();
                         _parsingState = MsgParsingState.StartParsing;
                     }
                     else
                     {
-                        _cInfo.Add(recvData[i]);
+                        _msgChars.Add(recvData[i]);
                     }
                 }
 
@@ -148,7 +148,7 @@ public class NetworkManager : MonoBehaviour
         Connect();
     }
 
-    public void AddMsgHander(int msgID, Action<string> callback)
+    public void AddMsgHandler(int msgID, Action<string> callback)
     {
         _msgHandler[msgID] = callback;
     }
@@ -176,7 +176,7 @@ public class NetworkManager : MonoBehaviour
         }
     }
 
-    public void StartRecive(SocketAsyncEventArgs e)
+    public void StartReceive(SocketAsyncEventArgs e)
     {
         byte[] data = new byte[255];
         e.SetBuffer(data, 0, data.Length);
@@ -191,8 +191,8 @@ public class NetworkManager : MonoBehaviour
     {
         var encodeMsg = encode(msg);
         Debug.Log("send client is: " + encodeMsg);
-        byte[] responseStr = Encoding.UTF8.GetBytes(encodeMsg);
-        _sendData.Enqueue(responseStr);
+        byte[] msgBytes = Encoding.UTF8.GetBytes(encodeMsg);
+        _sendData.Enqueue(msgBytes);
     }
 
     public void SendMsg(int msgID, string msg)
@@ -208,8 +208,8 @@ public class NetworkManager : MonoBehaviour
         Debug.Log("send client is: " + uMsg);
         var encodeMsg = encode(uMsg);
         Debug.Log("send client is: " + encodeMsg);
-        byte[] responseStr = Encoding.UTF8.GetBytes(encodeMsg);
-        _sendData.Enqueue(responseStr);
+        byte[] msgBytes = Encoding.UTF8.GetBytes(encodeMsg);
+        _sendData.Enqueue(msgBytes);
     }
 
     public void SendMsg(int msgID, JObject msg)
@@ -223,8 +223,8 @@ public class NetworkManager : MonoBehaviour
         var uMsg = jo.ToString();
 
         var encodeMsg = encode(uMsg);
-        byte[] responseStr = Encoding.UTF8.GetBytes(encodeMsg);
-        _sendData.Enqueue(responseStr);
+        byte[] msgBytes = Encoding.UTF8.GetBytes(encodeMsg);
+        _sendData.Enqueue(msgBytes);
     }
 
     public void SendMsg(int msgID)
@@ -237,8 +237,8 @@ public class NetworkManager : MonoBehaviour
         var uMsg = jo.ToString();
 
         var encodeMsg = encode(uMsg);
-        byte[] responseStr = Encoding.UTF8.GetBytes(encodeMsg);
-        _sendData.Enqueue(responseStr);
+        byte[] msgBytes = Encoding.UTF8.GetBytes(encodeMsg);
+        _sendData.Enqueue(msgBytes);
     }
     
     void onConnected(object sender, SocketAsyncEventArgs e)
@@ -256,7 +256,7 @@ public class NetworkManager : MonoBehaviour
         }
         SocketAsyncEventArgs recvEventArgs = new SocketAsyncEventArgs();
         recvEventArgs.UserToken = _socket;
-        StartRecive(recvEventArgs);
+        StartReceive(recvEventArgs);
     }
 
     void IO_Completed(object sender, SocketAsyncEventArgs e)

@@ -40,7 +40,7 @@ public class NetworkManagerTests
             foreach (int id in new[] { MsgID.login, MsgID.heartbeat, MsgID.logout, MsgID.wizard })
             {
                 var list = got[id] = new List<JObject>();
-                nm.AddMsgHander(id, s => list.Add(JObject.Parse(s)));
+                nm.AddMsgHandler(id, s => list.Add(JObject.Parse(s)));
             }
             nm.SendMsg(MsgID.login, "hello");
             nm.SendMsg(MsgID.heartbeat, new JObject { ["x"] = 3 });
@@ -82,7 +82,7 @@ public class NetworkManagerTests
                     stream.ReadTimeout = 3000;
                     Action<string> write = s => { byte[] b = Encoding.ASCII.GetBytes(s); stream.Write(b, 0, b.Length); };
                     var got = new List<string>();
-                    nm.AddMsgHander(MsgID.login, s => got.Add((string)JObject.Parse(s)["data"]));
+                    nm.AddMsgHandler(MsgID.login, s => got.Add((string)JObject.Parse(s)["data"]));
 
                     write(Frame(nm, "{\"mid\":1001,\"data\":\"bad\"}", good: false));
                     string split = Frame(nm, "{\"mid\":1001,\"data\":\"split\"}");

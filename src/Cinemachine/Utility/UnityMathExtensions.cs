@@ -90,11 +90,11 @@ namespace Cinemachine.Utility
                 pan = flatFront.SignedAngle(flatDir, up);
             }
 
-            Quaternion localTojoystickTarget = Quaternion.AngleAxis(pan, up);
+            Quaternion panRotation = Quaternion.AngleAxis(pan, up);
             // Tilt is measured after pan, about the panned right axis, so the two angles are
             // independent.
-            float tilt = (localTojoystickTarget * Vector3.forward).SignedAngle(
-                lookAtDir, localTojoystickTarget * Vector3.right);
+            float tilt = (panRotation * Vector3.forward).SignedAngle(
+                lookAtDir, panRotation * Vector3.right);
             // x is tilt and y is pan, the order ApplyCameraRotation reads them.
             return new Vector2(tilt, pan);
         }
@@ -111,8 +111,8 @@ namespace Cinemachine.Utility
         {
             // rot.x multiplies on the right, turning about orient's own right axis. rot.y
             // multiplies on the left, turning about worldUp in world space.
-            Quaternion pan = Quaternion.AngleAxis(rot.x, Vector3.right);
-            return Quaternion.AngleAxis(rot.y, worldUp) * orient * pan;
+            Quaternion tilt = Quaternion.AngleAxis(rot.x, Vector3.right);
+            return Quaternion.AngleAxis(rot.y, worldUp) * orient * tilt;
         }
     }
 
