@@ -12,16 +12,16 @@ public class ClickAudio : MonoBehaviour
     /// </summary>
     private Dictionary<int, string> _dic = new Dictionary<int, string>
     {
-        {4, "fire"},
-        {1042, "monster_sound"},
-        {2, "monster_sound"},
-        {3, "wateraround" },
-        {1043, "water" },
-        {1001, "step_goodhole"},
-        {1002, "step_grass"},
-        {5, "wind"},
-        {1033, "step_grass"},
-        {1041, "wood"},
+        {MapType.Fire, "fire"},
+        {MapType.Monster, "monster_sound"},
+        {MapType.MAround, "monster_sound"},
+        {MapType.WAround, "wateraround" },
+        {MapType.Water, "water" },
+        {MapType.FixedHole, "step_goodhole"},
+        {MapType.FootStep, "step_grass"},
+        {MapType.Wall, "wind"},
+        {MapType.Blank, "step_grass"},
+        {MapType.Wood, "wood"},
     };
 
     public void Init(int sourceType)
@@ -44,7 +44,7 @@ public class ClickAudio : MonoBehaviour
         _audioSource.Play();
         Monolog();
         // Only these types reveal the sprite, and nothing here hides it again.
-        if (_audioType == 1043 || _audioType == 1042 || _audioType == 1044)
+        if (_audioType == MapType.Water || _audioType == MapType.Monster || _audioType == MapType.Hole)
         {
             _spriteObj.SetActive(true);
         }
@@ -55,21 +55,21 @@ public class ClickAudio : MonoBehaviour
         // Types without a case, such as 5, 1033 and 1041, trigger no remark.
         switch (_audioType)
         {
-            case 2:
-            case 1042:
+            case MapType.MAround:
+            case MapType.Monster:
                 Singleton<PlayerManager>.Instance.Hero.GetComponent<HeroAttr>().Roar();
                 break;
-            case 3:
-            case 1043:
+            case MapType.WAround:
+            case MapType.Water:
                 Singleton<PlayerManager>.Instance.Hero.GetComponent<HeroAttr>().NearWater();
                 break;
-            case 1001:
+            case MapType.FixedHole:
                 Singleton<PlayerManager>.Instance.Hero.GetComponent<HeroAttr>().FixedHole();
                 break;
-            case 4:
+            case MapType.Fire:
                 Singleton<PlayerManager>.Instance.Hero.GetComponent<HeroAttr>().AroundFire();
                 break;
-            case 1002:
+            case MapType.FootStep:
                 Singleton<PlayerManager>.Instance.Hero.GetComponent<HeroAttr>().FootStep();
                 break;
         }

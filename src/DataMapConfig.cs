@@ -73,7 +73,7 @@ public class DataMapConfig {
         int type = GetGrid(x, y);
         // 这几种图块不可通行，其他的都可以
         // 雾灯 依旧不可通行
-        return type != 5 && type != 1042 && type != 1000 && type != 4;
+        return type != MapType.Wall && type != MapType.Monster && type != MapType.MonsterMark && type != MapType.Fire;
     }
     /// <summary>
     /// 是否是树洞/窟窿/pua鼠
@@ -86,9 +86,9 @@ public class DataMapConfig {
         // 盲人可以跳过2，正常人遇到就完蛋
         // 去死掉
         if (Game.UnitySingleton<MyGameManager>.Instance.IsBlind) {
-            return (type == 1044 || type == 1042 || type == 1043);
+            return (type == MapType.Hole || type == MapType.Monster || type == MapType.Water);
         }
-        return (type == 1044 || type == 1042 || type == 1043 || type == 2);
+        return (type == MapType.Hole || type == MapType.Monster || type == MapType.Water || type == MapType.MAround);
     }
     // 震慑老鼠
     public void GraspMonster(Vector2 pos) {
@@ -96,20 +96,20 @@ public class DataMapConfig {
         // with 1033, so pos must lie at least one cell inside every edge.
         int type = GetGrid(pos.x, pos.y);
         // 必须是老鼠
-        if (type != 1042 && type != 1000) {
+        if (type != MapType.Monster && type != MapType.MonsterMark) {
             return;
         }
         float x = pos.x, y = pos.y;
-        UpdateGrid(x, y, 1000);
+        UpdateGrid(x, y, MapType.MonsterMark);
         // 周边8个
-        UpdateGrid(x - 1.0f, y + 1.0f, 1033);
-        UpdateGrid(x - 1, y, 1033);
-        UpdateGrid(x - 1, y - 1, 1033);
-        UpdateGrid(x, y + 1, 1033);
-        UpdateGrid(x, y - 1, 1033);
-        UpdateGrid(x + 1, y + 1, 1033);
-        UpdateGrid(x + 1, y, 1033);
-        UpdateGrid(x + 1, y - 1, 1033);
+        UpdateGrid(x - 1, y + 1, MapType.Blank);
+        UpdateGrid(x - 1, y, MapType.Blank);
+        UpdateGrid(x - 1, y - 1, MapType.Blank);
+        UpdateGrid(x, y + 1, MapType.Blank);
+        UpdateGrid(x, y - 1, MapType.Blank);
+        UpdateGrid(x + 1, y + 1, MapType.Blank);
+        UpdateGrid(x + 1, y, MapType.Blank);
+        UpdateGrid(x + 1, y - 1, MapType.Blank);
     }
 
     // 是否有某个东西在我的旁边

@@ -82,7 +82,7 @@ public class HeroMove : MonoBehaviour
     private void OnFootSound(Vector2 pos)
     {
         GameObject audioPfb = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/PfbAudio"));
-        audioPfb.GetComponent<ClickAudio>().Init(1002);
+        audioPfb.GetComponent<ClickAudio>().Init(MapType.FootStep);
         audioPfb.transform.position = MapManager.ToWorldPos(pos);
         var audioImg = audioPfb.GetComponentInChildren<SpriteRenderer>();
         if (audioImg)
@@ -224,7 +224,7 @@ public class HeroMove : MonoBehaviour
         {
             return;
         }
-        var pos = DataMapConfig.Instance.GetAroundTypePos(_pos.x, _pos.y, 1042);
+        var pos = DataMapConfig.Instance.GetAroundTypePos(_pos.x, _pos.y, MapType.Monster);
         // (0,0) is treated as "nothing found": the grid is 1-based, so no real cell has that
         // position.
         if (pos.x == 0 && pos.y == 0)
@@ -268,7 +268,7 @@ public class HeroMove : MonoBehaviour
                 case (int)EMapPixel.Hole:
                     AudioManager.Instance.PlayFallFx();
                     break;
-                case 1042:
+                case MapType.Monster:
                     AudioManager.Instance.PlayHitFx();
                     break;
             }
@@ -388,7 +388,7 @@ public class HeroMove : MonoBehaviour
             {
                 transform.GetComponent<HeroAttr>().Hole();
             }
-            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, 1000))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.MonsterMark))
             {
                 transform.GetComponent<HeroAttr>().MonsterMark();
             }
@@ -651,7 +651,7 @@ public class HeroMove : MonoBehaviour
                     DataMapConfig.Instance.UpdateGrid(pos.x, pos.y, (int)EMapPixel.Road);
 
                     GameObject audioPfb = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/PfbAudio"));
-                    audioPfb.GetComponent<ClickAudio>().Init(1001);
+                    audioPfb.GetComponent<ClickAudio>().Init(MapType.FixedHole);
                     if (audioPfb.GetComponentInChildren<SpriteRenderer>())
                     {
                         audioPfb.GetComponentInChildren<SpriteRenderer>().sprite =

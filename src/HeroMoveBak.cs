@@ -107,8 +107,8 @@ public class HeroMoveBak : Photon.PunBehaviour
         // Win when both the local hero and the partner's newly reported cell are next to a grid of
         // type 4 (MapType.Fire). Only checked when a partner footprint arrives, so only on the
         // sighted client.
-        if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, 4) &&
-            DataMapConfig.Instance.IsTypeAround((int) pos.x, (int) pos.y, 4))
+        if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.Fire) &&
+            DataMapConfig.Instance.IsTypeAround((int) pos.x, (int) pos.y, MapType.Fire))
         {
             Debug.Log("胜利！！！！！");
             // Sent to all, including this client, so both players end the game together.
@@ -122,7 +122,7 @@ public class HeroMoveBak : Photon.PunBehaviour
         // A new audio object is made per partner step and destroyed after 2 s, so the clip must be
         // shorter than that or it is cut off.
         GameObject audioItem = Instantiate(Resources.Load<GameObject>("Prefab/PfbAudio"));
-        audioItem.GetComponent<ClickAudio>().Init(1002);
+        audioItem.GetComponent<ClickAudio>().Init(MapType.FootStep);
         audioItem.transform.position = MapManager.ToWorldPos(pos);
         SpriteRenderer sprite = audioItem.GetComponentInChildren<SpriteRenderer>();
         if (sprite)

@@ -46,14 +46,14 @@ namespace Game
                     int grid = DataMapConfig.Instance.GetGrid(i, k);
                     switch (grid)
                     {
-                        case 2:
-                        case 3:
-                        case 4:
-                        case 5:
-                        case 1041:
-                        case 1042:
-                        case 1043:
-                        case 1033:
+                        case MapType.MAround:
+                        case MapType.WAround:
+                        case MapType.Fire:
+                        case MapType.Wall:
+                        case MapType.Wood:
+                        case MapType.Monster:
+                        case MapType.Water:
+                        case MapType.Blank:
                             // Each cell with a listed grid value gets its own emitter, and other
                             // values get none.
                             GameObject audio = GameObject.Instantiate(Resources.Load<GameObject>("Prefab/PfbAudio"));
