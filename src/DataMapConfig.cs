@@ -42,7 +42,7 @@ public class DataMapConfig {
         return new Vector2(_data.Width % 2, _data.Height % 2);
     }
     public int Width() {
-        return _data.Width; ;
+        return _data.Width;
     }
     public int Height() {
         return _data.Height;

@@ -493,7 +493,7 @@ public class HeroMove : MonoBehaviour
             {
                 if(item.Key.y == pos.y)
                 {
-                    if( (int)item.Key.z == (int)type)
+                    if( (int)item.Key.z == type)
                     {
                         key = item.Key;
                         val = item.Value;
@@ -611,10 +611,9 @@ public class HeroMove : MonoBehaviour
 
             if (ret.data.pos != null)
             {
-                string posstr = ret.data.pos;
                 // The server joins several positions with '_', e.g. "3-7_4-7"; each entry is
                 // parsed on its own so one bad entry does not drop the rest.
-                string[] items = posstr.Split('_');
+                string[] items = ret.data.pos.Split('_');
                 for (int i = 0; i < items.Length; ++i)
                 {
                     Vector2 pos;
@@ -636,8 +635,7 @@ public class HeroMove : MonoBehaviour
             }
             if (ret.data.fixhole != null)
             {
-                string posstr = ret.data.fixhole;
-                string[] items = posstr.Split('_');
+                string[] items = ret.data.fixhole.Split('_');
                 for (int i = 0; i < items.Length; ++i)
                 {
                     Vector2 pos;
@@ -662,8 +660,7 @@ public class HeroMove : MonoBehaviour
             }
             if (ret.data.fixbear != null)
             {
-                string posstr = ret.data.fixbear;
-                string[] items = posstr.Split('_');
+                string[] items = ret.data.fixbear.Split('_');
                 for (int i = 0; i < items.Length; ++i)
                 {
                     Vector2 pos;

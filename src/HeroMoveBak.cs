@@ -107,8 +107,8 @@ public class HeroMoveBak : Photon.PunBehaviour
         // Win when both the local hero and the partner's newly reported cell are next to a grid of
         // type 4 (MapType.Fire). Only checked when a partner footprint arrives, so only on the
         // sighted client.
-        if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.Fire) &&
-            DataMapConfig.Instance.IsTypeAround((int) pos.x, (int) pos.y, MapType.Fire))
+        if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.Fire) &&
+            DataMapConfig.Instance.IsTypeAround(pos.x, pos.y, MapType.Fire))
         {
             Debug.Log("胜利！！！！！");
             // Sent to all, including this client, so both players end the game together.
@@ -270,12 +270,12 @@ public class HeroMoveBak : Photon.PunBehaviour
         // Only the blind player can calm beasts, by stepping onto a cell next to one.
         if (!MyGameManager.Instance.IsBlind) return;   // ghost
 
-        if (DataMapConfig.Instance.GetGrid((int) _pos.x, (int) _pos.y) != MapType.MAround )
+        if (DataMapConfig.Instance.GetGrid(_pos.x, _pos.y) != MapType.MAround )
         {
             return;
         }
 
-        Vector2 monsterPos = DataMapConfig.Instance.GetAroundTypePos((int)_pos.x, (int)_pos.y, MapType.Monster);
+        Vector2 monsterPos = DataMapConfig.Instance.GetAroundTypePos(_pos.x, _pos.y, MapType.Monster);
         // (0,0) is the "none found" result; map cells here start at 1.
         if (monsterPos.x == 0 && monsterPos.y == 0)
         {
@@ -292,10 +292,10 @@ public class HeroMoveBak : Photon.PunBehaviour
 
     private void CheckDead()
     {
-        if (DataMapConfig.Instance.IsDead((int) _pos.x, (int) _pos.y))
+        if (DataMapConfig.Instance.IsDead(_pos.x, _pos.y))
         {
             // 坑 河 猛兽
-            int grid = DataMapConfig.Instance.GetGrid((int)_pos.x, (int)_pos.y);
+            int grid = DataMapConfig.Instance.GetGrid(_pos.x, _pos.y);
             switch (grid)
             {
                 case MapType.Hole:
@@ -406,56 +406,56 @@ public class HeroMoveBak : Photon.PunBehaviour
         transform.GetComponent<HeroAttr>().AddStepBlank();
         transform.GetComponent<HeroAttr>().Step();
 
-        if (DataMapConfig.Instance.GetGrid((int)_pos.x, (int)_pos.y) == MapType.MAround)// Monster
+        if (DataMapConfig.Instance.GetGrid(_pos.x, _pos.y) == MapType.MAround)// Monster
         {
             transform.GetComponent<HeroAttr>().EatByMonster();
         }
-        if (DataMapConfig.Instance.GetGrid((int)_pos.x, (int)_pos.y) == MapType.Water) // River
+        if (DataMapConfig.Instance.GetGrid(_pos.x, _pos.y) == MapType.Water) // River
         {
             transform.GetComponent<HeroAttr>().FallInWater();
         }
         if (MyGameManager.Instance.IsBlind == false)// 非盲
         {
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.Hole))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.Hole))
             {
                 transform.GetComponent<HeroAttr>().Hole();
             }
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.MonsterMark))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.MonsterMark))
             {
                 transform.GetComponent<HeroAttr>().MonsterMark();
             }
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.Fire))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.Fire))
             {
                 transform.GetComponent<HeroAttr>().Fire();
             }
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.FootStep))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.FootStep))
             {
                 transform.GetComponent<HeroAttr>().FootStep();
             }
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.WAround))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.WAround))
             {
                 transform.GetComponent<HeroAttr>().NearWater();
             }
         }
         if (MyGameManager.Instance.IsBlind == true)// 盲
         {
-            if (DataMapConfig.Instance.GetGrid((int)_pos.x, (int)_pos.y) == MapType.Hole)
+            if (DataMapConfig.Instance.GetGrid(_pos.x, _pos.y) == MapType.Hole)
             {
                 transform.GetComponent<HeroAttr>().Hole();
             }
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.FixedHole))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.FixedHole))
             {
                 transform.GetComponent<HeroAttr>().FixedHole();
             }
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.FootStep))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.FootStep))
             {
                 transform.GetComponent<HeroAttr>().FootStep();
             }//脚印是否触发
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.WAround))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.WAround))
             {
                 transform.GetComponent<HeroAttr>().NearWater();
             }//是否靠近水流
-            if (DataMapConfig.Instance.IsTypeAround((int)_pos.x, (int)_pos.y, MapType.Fire))
+            if (DataMapConfig.Instance.IsTypeAround(_pos.x, _pos.y, MapType.Fire))
             {
                 transform.GetComponent<HeroAttr>().AroundFire();
             }

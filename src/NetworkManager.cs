@@ -75,8 +75,7 @@ public class NetworkManager : MonoBehaviour
                     if (recvData[i] == '}')
                     {
                         _parsingState = MsgParsingState.ParseEnd;
-                        var recvChar = _msgChars.ToArray();
-                        string msg = new string(recvChar);
+                        string msg = new string(_msgChars.ToArray());
                         if (msg.Length >= 32)
                         {
                             string sign = msg.Substring(msg.Length - 32);

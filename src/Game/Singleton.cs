@@ -35,7 +35,7 @@ namespace Game {
                     if (_instance == null) {
                         GameObject obj = new GameObject();
                         obj.hideFlags = HideFlags.HideAndDontSave;
-                        _instance = (T)(object)obj.AddComponent(typeof(T));
+                        _instance = (T)obj.AddComponent(typeof(T));
                     }
                 }
                 return _instance;
