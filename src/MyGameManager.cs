@@ -21,18 +21,18 @@ public class MyGameManager : UnitySingleton<MyGameManager>
         DontDestroyOnLoad(this.gameObject);
     }
 
-    public GameObject CreatorActor()
+    public GameObject CreateActor()
     {
-        GameObject gameObject;
+        GameObject actor;
         // IsBlind must be set before this call. It picks the Resources prefab "Blind" or "Deaf".
         if (IsBlind)
         {
-            gameObject = Instantiate(Resources.Load<GameObject>("Blind")) ;
+            actor = Instantiate(Resources.Load<GameObject>("Blind")) ;
         } 
         else
-            gameObject = Instantiate(Resources.Load<GameObject>("Deaf")) ;
+            actor = Instantiate(Resources.Load<GameObject>("Deaf")) ;
         
-        return gameObject;
+        return actor;
     }
 
     public void MessageBox(string title, string content)

@@ -17,7 +17,7 @@ public class SceneGame : MonoBehaviour {
     public RectTransform PnlDeaf;
     // Start is called before the first frame update
     void Start() {
-        GameObject Player = Game.UnitySingleton<MyGameManager>.Instance.CreatorActor();
+        GameObject Player = Game.UnitySingleton<MyGameManager>.Instance.CreateActor();
         Player.tag = "Player";
         Player.layer = LayerMask.NameToLayer("Default");
         // 添加音频

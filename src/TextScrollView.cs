@@ -27,12 +27,12 @@ public class TextScrollView : MonoBehaviour
         _onMonologue = delegate(string s)
         {
             // 将加载的本体赋值给GameObject
-            GameObject tmp = Instantiate(Resources.Load<GameObject>("MsgText"));
-            Text content = tmp.GetComponent<Text>();
+            GameObject msgText = Instantiate(Resources.Load<GameObject>("MsgText"));
+            Text content = msgText.GetComponent<Text>();
             content.text = s;
             //创建出来的物体的父物体是Content
-            tmp.transform.SetParent(_content);
-            tmp.transform.localScale = Vector3.one;
+            msgText.transform.SetParent(_content);
+            msgText.transform.localScale = Vector3.one;
 
             // Text stays 3 s, fades over 0.5 s, and is destroyed at 3.6 s, just after the fade
             // ends.
@@ -42,7 +42,7 @@ public class TextScrollView : MonoBehaviour
             });
 
 
-            DestroyObject(tmp, 3.6f);
+            DestroyObject(msgText, 3.6f);
             StartCoroutine(FixScroll());
         };
         EventCenter.AddListener(EGameEvent.ShowMonologue, _onMonologue);
