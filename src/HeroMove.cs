@@ -74,7 +74,7 @@ public class HeroMove : MonoBehaviour
         GameObject goSrc = Resources.Load<GameObject>("FootPrint");
         GameObject go = GameObject.Instantiate(goSrc);
         go.transform.Rotate(new Vector3(0f, 0f, direct));
-        go.transform.position = MapManager.ToWorldPos(new Vector2(pos.x, pos.y));
+        go.transform.position = MapManager.ToWorldPos(pos);
         _footPos = pos;
         CheckSucc();
     }
@@ -106,7 +106,7 @@ public class HeroMove : MonoBehaviour
         }
 
         // The previous position is recorded before any move, including attempts that are blocked.
-        PlayerManager.Instance.PrePos(new Vector2(_pos.x,_pos.y));
+        PlayerManager.Instance.PrePos(_pos);
         bool move = false;
         if( InputWrapper.Vertical > 0)
         {
@@ -655,7 +655,7 @@ public class HeroMove : MonoBehaviour
                         audioPfb.GetComponentInChildren<SpriteRenderer>().sprite =
                             Resources.Load<Sprite>("chutu/icon_know");
                     }
-                    audioPfb.transform.position = MapManager.ToWorldPos(new Vector2(pos.x, pos.y));
+                    audioPfb.transform.position = MapManager.ToWorldPos(pos);
                 }
             }
             if (ret.data.fixbear != null)
@@ -671,10 +671,10 @@ public class HeroMove : MonoBehaviour
                     EventCenter.Broadcast<string>(EGameEvent.ShowMonologue, "远方野兽已经被安抚");
                     // A beast calmed by the partner is also calmed in the local grid and marked on
                     // the map.
-                    DataMapConfig.Instance.GraspMonster( new Vector2(pos.x,pos.y));
+                    DataMapConfig.Instance.GraspMonster(pos);
                     var go = GameObject.Instantiate(Resources.Load<GameObject>("Block"));
                     go.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<Sprite>("chutu/animal_mark");
-                    go.transform.position = MapManager.ToWorldPos(new Vector2(pos.x,pos.y));
+                    go.transform.position = MapManager.ToWorldPos(pos);
                 }
             }
         }

@@ -100,7 +100,7 @@ public class HeroMoveBak : Photon.PunBehaviour
         GameObject prints = Instantiate(objPrints);
         prints.transform.Rotate(new Vector3(0, 0, direct));
 
-        prints.transform.position = MapManager.ToWorldPos(new Vector2(pos.x, pos.y));
+        prints.transform.position = MapManager.ToWorldPos(pos);
 
         _footPos = pos;
 
@@ -151,7 +151,7 @@ public class HeroMoveBak : Photon.PunBehaviour
 
         // Stores the cell before moving; the blind player respawns here after dying, i.e. one step
         // back from the hazard.
-        PlayerManager.Instance.PrePos(new Vector2(_pos.x, _pos.y));
+        PlayerManager.Instance.PrePos(_pos);
 
         bool isMove = false;
 

@@ -20,7 +20,7 @@ public class HeroRpc : Photon.PunBehaviour
 
         audioItem.GetComponent<ClickAudio>().Init(MapType.FixedHole);
         audioItem.GetComponentInChildren<SpriteRenderer>(true).sprite = Resources.Load<Sprite>("chutu/icon_know");
-        audioItem.transform.position = MapManager.ToWorldPos(new Vector2(pos.x, pos.y));
+        audioItem.transform.position = MapManager.ToWorldPos(pos);
     }
 
     // 远程同步位置
@@ -46,11 +46,11 @@ public class HeroRpc : Photon.PunBehaviour
         EventCenter.Broadcast(EGameEvent.ShowMonologue, "远方野兽已经被安抚");
 
         Debug.Log("monster fix x = " + pos.x + ", y = " + pos.y);
-        DataMapConfig.Instance.GraspMonster(new Vector2(pos.x, pos.y));// 修复野兽,设置为空地
+        DataMapConfig.Instance.GraspMonster(pos);// 修复野兽,设置为空地
 
         GameObject block = Instantiate(Resources.Load<GameObject>("Block"));
         block.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<Sprite>("chutu/animal_mark");
-        block.transform.position = MapManager.ToWorldPos(new Vector2(pos.x, pos.y));
+        block.transform.position = MapManager.ToWorldPos(pos);
     }
 
     // 游戏结束
